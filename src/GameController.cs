@@ -63,9 +63,9 @@ public class GameController : MonoBehaviour
         EventManager.StartListening(Events.NOTE_TAPPED, (o) =>
         {
             TouchableNote n = o as TouchableNote;
-            // The note's score indexes ceremony, so the array needs an entry for every possible
-            // score.
-            FloatingText.createAbove("floatingText", ComboTextPosition, ceremony[n.score], Color.white);
+            // The note's score, floored at 0 for taps 7 or more frames off, indexes ceremony, so
+            // the array needs an entry for every score from 0 to maxError.
+            FloatingText.createAbove("floatingText", ComboTextPosition, ceremony[Mathf.Max(n.score, 0)], Color.white);
 
             if (n.score > 0)
             {

@@ -146,14 +146,14 @@ public class InputManager : MonoBehaviour {
         SceneManager.MergeScenes(Level, SceneManager.GetActiveScene());       
     }
 
+    public string CLIENT_ID = "YOUR_SOUNDCLOUD_CLIENT_ID";
+    public string BASE_URL = "https://api.soundcloud.com/tracks/";
+
     public void LoadTrack(string id)
     {
-        string client_id = "YOUR_SOUNDCLOUD_CLIENT_ID";
-        string baseurl = "https://api.soundcloud.com/tracks/";
-
-        string url = baseurl;
+        string url = BASE_URL;
         url += id+ "/stream";
-        url += "?client_id="+client_id;
+        url += "?client_id="+CLIENT_ID;
 
         // The track id and client id are put into the URL unescaped.
         StartCoroutine(DownloadSong(url)); 
