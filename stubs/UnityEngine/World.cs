@@ -89,7 +89,10 @@ namespace UnityEngine
         public Sprite sprite;
     }
 
-    public class Collider2D : Behaviour { }
+    public class Collider2D : Behaviour
+    {
+        public Bounds bounds => Physics2D.Box(gameObject);
+    }
 
     public class BoxCollider2D : Collider2D
     {
