@@ -44,7 +44,11 @@ namespace UnityEngine
         /// <summary>Destroys every object, kept ones included, and starts again from an empty scene.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in all) g.destroyed = true;
+            foreach (GameObject g in all)
+            {
+                g.destroyed = true;
+                foreach (Component c in g.components) c.destroyed = true;
+            }
             all.Clear(); destroyQueue.Clear(); loads.Clear(); coroutines.Clear(); scenes.Clear();
             Input.touches.Clear();
             Time.timeScale = 1;

@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>One short test a job (../shared/plan.md), through the host as a person would play.</summary>
+public class JobTests
+{
+    static readonly float[] Lanes = { 1.25f, 3.75f, 9.25f, 11.75f };
+
+    [Fact]
+    public void TitleOpensTheMenu()
+    {
+        Game.New();
+        Game.Run("click Title", "wait 1");
+        Assert.Equal("Walkman Menu", Game.Scene);
+    }
+
+    [Fact]
+    public void MenuStartsTheSavedStoryLevelAndOpensSearchAndRecords()
+    {
+        string save = Game.New();
+        Store.instance.AddStorySong(new StoryRecord { title = "Level 3", levelNumber = 3 });
+        Game.New(save);
+        Game.Run("click Title", "wait 1", "click Story", "wait 1");
+        Assert.Equal("General", Game.Scene);
+        Assert.Equal("Song 4", Game.Text("NowPlaying"));
+        Game.Load("Walkman Menu");
+        Game.Run("click Cloud", "wait 1");
+        Assert.Equal("Cloud_load", Game.Scene);
+        Game.Load("Walkman Menu");
+        Game.Run("click Records", "wait 1");
+        Assert.Equal("Records", Game.Scene);
+    }
+
+    [Fact]
+    public void StoryLevelIsPlayedToItsReportAndRecorded()
+    {
+        Game.New(tutorials: false);
+        Game.StartStory();
+        Assert.Null(GameObject.Find("LevelLoading"));
+        Game.Frames(100, () => Game.All<TouchableNote>().Length > 0);
+        Assert.All(Game.All<SyncObject>(), n => Assert.Contains(n.transform.position.x, Lanes));
+        Game.PlayOnTime(() => Game.Ctrl.collectedNotes == 1);
+        Assert.Contains(Game.Text("floatingText"), new[] { "GOOD", "GREAT", "PERFECT" });
+        Assert.Equal("COMBO: 1", Game.Text("Combo"));
+        Assert.Equal("SCORE: " + Game.Ctrl.score, Game.Text("Score"));
+        Assert.True(GameObject.Find("ParticleExplosion(Clone)").GetComponent<ParticlesToTarget>().Target == InputManager.instance.Adia.transform);
+        Game.PlayOnTime(() => false);
+        Game.ToReport();
+        StoryRecord record = Store.instance.state.storyRecords.Single();
+        Assert.Equal(1, record.levelNumber);
+        Assert.True(record.score > 0 && record.PercentNotes > 0);
+        Assert.Equal("ACCURACY: " + record.PercentNotes + "%", Game.Text("Accuracy"));
+    }
+
+    [Fact]
+    public void FirstSingleNoteFreezesTheLevelUntilTappedOncePerSave()
+    {
+        string save = Game.New();
+        Store.instance.state.longNoteTutorial = false;
+        Game.StartStory();
+        Game.Frames(600, () => Time.timeScale == 0);
+        int frozen = Game.Rhythm.currentFrame;
+        Game.Frames(30);
+        Assert.Equal(frozen, Game.Rhythm.currentFrame);
+        Assert.NotNull(GameObject.Find("SingleNoteTutorial"));
+        Game.Tap(Game.All<TouchableNote>().OrderBy(n => n.transform.position.y).First());
+        Game.Frames(60);
+        Assert.True(Game.Rhythm.currentFrame > frozen);
+        Assert.Null(GameObject.Find("SingleNoteTutorial"));
+
+        Game.New(save);
+        Game.StartStory();
+        Game.Frames(600);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Null(GameObject.Find("SingleNoteTutorial"));
+    }
+
+    [Fact]
+    public void PauseFreezesTheSongAndResumeGoesOn()
+    {
+        Game.New(tutorials: false);
+        Game.StartStory();
+        Game.Frames(60);
+        Game.Run("click PauseButton");
+        int frame = Game.Rhythm.currentFrame;
+        float background = GameObject.Find("Background").transform.position.x;
+        Game.Frames(60);
+        Assert.Equal(frame, Game.Rhythm.currentFrame);
+        Assert.Equal(background, GameObject.Find("Background").transform.position.x);
+        Game.Run("click Resume", "wait 1");
+        Assert.True(Game.Rhythm.currentFrame > frame);
+        Assert.True(GameObject.Find("Background").transform.position.x < background);
+        Game.Run("click PauseButton", "click Quit", "wait 1");
+        Assert.Equal("Walkman Menu", Game.Scene);
+    }
+
+    [Fact]
+    public void PassedStoryReportContinuesToTheNextLevel()
+    {
+        Report.Show(GameMode.STORY, 85, 40, 2);
+        Assert.Equal("SONG RECORDED!", Game.Text("Message"));
+        Assert.Null(GameObject.Find("Replay"));
+        Game.Frames(90);
+        Assert.NotNull(GameObject.Find("Star2"));
+        Game.Run("click Continue", "wait 1");
+        Assert.Equal("General", Game.Scene);
+        Assert.Equal("Song 3", Game.Text("NowPlaying"));
+    }
+
+    [Fact]
+    public void SearchListsTheTracksOfTheApi()
+    {
+        using var api = Api.Start();
+        Game.New();
+        Game.Run("click Title", "wait 1", "click Cloud", "wait 1", "send Search search drum", "wait 0.1");
+        SongButton found = Game.All<SongButton>().Single();
+        Assert.Equal("Drum Loop One \nbeatmaker", found.GetComponentInChild().text);
+        Assert.Equal(32, found.GetComponent<Image>().sprite.texture.width);
+        Game.Run("click Tag hip hop");
+        Assert.Empty(Game.All<SongButton>());
+        Assert.NotNull(GameObject.Find("NoResults"));
+        Assert.Equal(new Color(0, 1, 1), GameObject.Find("Tag hip hop").GetComponent<Image>().color);
+        Game.Run("send Search search", "click Playlist");
+        Assert.Equal(new[] { "Boss Battle", "Drum Loop One", "Corner Break" }, Game.All<SongButton>().Select(b => b.GetComponentInChild().text.Split(" \n")[0]));
+    }
+
+    [Fact]
+    public void CloudTrackIsDownloadedPlayedAndRecordedByItsId()
+    {
+        using var api = Api.Start();
+        Game.New(tutorials: false);
+        Game.Run("click Title", "wait 1", "click Cloud", "wait 1", "send Search search boss", "click SongButton(Clone)", "wait 1");
+        Assert.Equal("Boss Battle", Game.Text("NowPlaying"));
+        Assert.Equal(1, Store.instance.state.cloudSongsPlayed);
+        Game.Run("click TapToPlay");
+        Game.PlayOnTime(() => false);
+        Game.ToReport();
+        Assert.Equal("1003", Store.instance.state.records.Single().soundcloud_id);
+        Assert.NotNull(GameObject.Find("SearchMore"));
+    }
+
+    [Fact]
+    public void RecordsListBothTabsWithStarsAndReplayARow()
+    {
+        Game.New();
+        Game.Load("Records");
+        Assert.NotNull(GameObject.Find("NoStorySongs"));
+        Store.instance.AddStorySong(new StoryRecord { title = "Level 1", score = 120, PercentNotes = 85, levelNumber = 1 });
+        Store.instance.AddSong(new Record { title = "Boss Battle", soundcloud_id = "1003", score = 300, PercentNotes = 95 });
+        Game.Load("Records");
+        Assert.Equal(new[] { "Level 1", "120", "85 %", "Star_on_1", "Star_on_2" }, Row());
+        Game.Run("click CloudTab");
+        Assert.Equal(new[] { "Boss Battle", "300", "95 %", "Star_on_1", "Star_on_2", "Star_on_3" }, Row());
+        Game.Run("click Tutorial", "wait 1", "click Tutorial");
+        Assert.NotNull(GameObject.Find("StoryTutorial"));
+        Game.Run("click RecordButton(Clone)", "wait 1");
+        Assert.Equal("General", Game.Scene);
+        Assert.Equal("1003", GameMode.SelectedSong.id);
+    }
+
+    static string[] Row() => Game.All<RecordButton>().Single().transform.Cast<Transform>()
+        .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<Text>()?.text ?? t.gameObject.name).ToArray();
+
+    [Fact]
+    public void SavedStateIsReadBackByANewStore()
+    {
+        string save = Game.New();
+        Store.instance.AddSong(new Record { title = "Boss Battle", soundcloud_id = "1003", score = 300 });
+        Store.instance.CloudSongPlayed();
+        Game.New(save);
+        Assert.Equal("1003", Store.instance.state.records.Single().soundcloud_id);
+        Assert.Equal(1, Store.instance.state.cloudSongsPlayed);
+    }
+
+    [Fact]
+    public void AnalysisViewsDrawTheirLinesOnceTheClipLoads()
+    {
+        Game.New();
+        AudioClip clip = new WWW(new Uri(Path.Combine(Scenes.SongsFolder, "song1.mp3")).AbsoluteUri).GetAudioClip(false, false, AudioType.MPEG);
+        var data = new GameObject("Data", typeof(RhythmTool), typeof(DataController));
+        data.GetComponent<DataController>().audioClip = clip;
+        Game.Frames(3);
+        Assert.True(Debug.lines.Count(l => l.color.Equals(Color.black)) >= 99);
+        Assert.Contains(Debug.lines, l => l.color.Equals(Color.white));
+        Destroy(data);
+        var basic = new GameObject("Basic", typeof(RhythmTool), typeof(BasicController));
+        basic.GetComponent<BasicController>().audioClip = clip;
+        Game.Frames(3);
+        Assert.True(basic.GetComponent<RhythmTool>().isPlaying);
+        Assert.Contains(Debug.lines, l => l.color.Equals(Color.red));
+    }
+
+    static void Destroy(GameObject g)
+    {
+        UnityEngine.Object.Destroy(g);
+        Engine.Frame();
+    }
+
+    [Fact]
+    public void EffectsPulseFlyTintAndSwipe()
+    {
+        Game.New();
+        var glow = new GameObject("Glow", typeof(GlowFX));
+        Game.Frames(4);
+        Assert.True(glow.transform.localScale.x < 1);
+        var target = new GameObject("Target");
+        target.transform.position = new Vector3(10, 0, 0);
+        var particles = new GameObject("Particles", typeof(ParticlesToTarget));
+        particles.GetComponent<ParticlesToTarget>().Target = target.transform;
+        Game.Frames(40);
+        var buffer = new ParticleSystem.Particle[100];
+        int n = particles.GetComponent<ParticleSystem>().GetParticles(buffer);
+        Assert.True(n > 0 && buffer.Take(n).All(p => p.velocity.x > 0));
+        var line = new GameObject("Line", typeof(MeshRenderer), typeof(Line));
+        line.GetComponent<Line>().Init(Color.red, 50, 3);
+        Assert.Equal(new Color(0.5f, 0, 0), line.GetComponent<MeshRenderer>().material.GetColor("_TintColor"));
+        new GameObject("Tapp", typeof(Melnevan.Tapp));
+        Game.Run("touch 1 1", "move 3 1.5", "release");
+        Assert.Contains("Right", Game.Log.ToString());
+    }
+}
+
+static class Extensions
+{
+    public static Text GetComponentInChild(this Component c) => c.transform.GetChild(0).GetComponent<Text>();
+}
