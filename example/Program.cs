@@ -55,9 +55,16 @@ public static class Program
                 else n = 1;
                 GameObject target = Active().Where(g => g.name == rest).Skip(n - 1).FirstOrDefault();
                 if (target == null) return "No active object called " + rest + "\n";
-                if (target.GetComponent<Button>() is Button b) b.onClick.Invoke();
-                else if (target.GetComponent<IPointerDownHandler>() is IPointerDownHandler h) h.OnPointerDown(new PointerEventData());
-                else target.SendMessage("OnMouseDown");
+                try
+                {
+                    if (target.GetComponent<Button>() is Button b) b.onClick.Invoke();
+                    else if (target.GetComponent<IPointerDownHandler>() is IPointerDownHandler h) h.OnPointerDown(new PointerEventData());
+                    else target.SendMessage("OnMouseDown");
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
                 break;
             case "send":
                 GameObject receiver = Active().FirstOrDefault(g => g.name == words.ElementAtOrDefault(1));

@@ -46,9 +46,11 @@ public class JobTests
         Game.PlayOnTime(() => Game.Ctrl.collectedNotes == 1);
         Assert.Contains(Game.Text("floatingText"), new[] { "GOOD", "GREAT", "PERFECT" });
         Assert.Equal("COMBO: 1", Game.Text("Combo"));
+        Assert.Contains(Game.All<WhiteColumn>(), c => c.transform.localScale.x > 1);
         Assert.Equal("SCORE: " + Game.Ctrl.score, Game.Text("Score"));
         Assert.True(GameObject.Find("ParticleExplosion(Clone)").GetComponent<ParticlesToTarget>().Target == InputManager.instance.Adia.transform);
         Game.PlayOnTime(() => false);
+        Assert.True(Game.Ctrl.ComboSound.isPlaying);
         Game.ToReport();
         StoryRecord record = Store.instance.state.storyRecords.Single();
         Assert.Equal(1, record.levelNumber);
