@@ -55,10 +55,6 @@ public class LeanTween : MonoBehaviour
         return d;
     }
 
-    static Color Lerp(Color a, Color b, float t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-
-    static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-
     void Update()
     {
         foreach (LTDescr d in tweens.ToArray())
@@ -101,7 +97,7 @@ public class LeanTween : MonoBehaviour
     static LTDescr scale(Transform transform, Vector3 to, float time)
     {
         Vector3 from = transform.localScale;
-        return Add(transform, time, t => transform.localScale = Lerp(from, to, t));
+        return Add(transform, time, t => transform.localScale = Vector3.Lerp(from, to, t));
     }
 
     public static LTDescr scaleX(GameObject gameObject, float to, float time)
@@ -123,7 +119,7 @@ public class LeanTween : MonoBehaviour
     {
         SpriteRenderer sr = gameObject.GetComponent<SpriteRenderer>();
         Color from = sr.color;
-        return Add(sr, time, t => sr.color = Lerp(from, to, t));
+        return Add(sr, time, t => sr.color = Color.Lerp(from, to, t));
     }
 
     public static LTDescr delayedCall(float delayTime, Action callback) => Add(null, delayTime, t => { }).setOnComplete(callback);

@@ -138,12 +138,13 @@ public class RhythmTool : MonoBehaviour
         currentFrame = Math.Min((int)f, Math.Max(0, totalFrames - 1));
         interpolation = f - (int)f;
         float beatTime = beatPeriod == 0 ? 0 : (((currentFrame - firstBeat) % beatPeriod + beatPeriod) % beatPeriod + interpolation) / beatPeriod;
+        AnalysisData[] bands = Bands;
         foreach (RhythmEventProvider p in GetComponents<RhythmEventProvider>())
         {
             p.timingUpdate.Invoke(currentFrame, interpolation, beatPeriod, beatTime);
             for (int i = onsetsRaised + 1; i <= currentFrame + p.offset; i++)
-                foreach (var band in new[] { (OnsetType.Low, low), (OnsetType.Mid, mid), (OnsetType.High, high), (OnsetType.All, all) })
-                    if (band.Item2.GetOnset(i) is Onset o) p.onOnset.Invoke(band.Item1, o);
+                for (int b = 0; b < bands.Length; b++)
+                    if (bands[b].GetOnset(i) is Onset o) p.onOnset.Invoke((OnsetType)b, o);
         }
         onsetsRaised = Math.Max(onsetsRaised, currentFrame + GetComponent<RhythmEventProvider>()?.offset ?? 0);
         if (currentFrame >= totalFrames - 1 && !ended)
@@ -153,6 +154,9 @@ public class RhythmTool : MonoBehaviour
             foreach (RhythmEventProvider p in GetComponents<RhythmEventProvider>()) p.onSongEnded.Invoke();
         }
     }
+
+    /// <summary>The bands in the order of OnsetType.</summary>
+    AnalysisData[] Bands => new[] { low, mid, high, all };
 
     /// <summary>Hann-windowed spectra every 1024/44100 s; band magnitudes and spectral flux; onsets, tempo and changes.</summary>
     void Analyse()
@@ -164,7 +168,7 @@ public class RhythmTool : MonoBehaviour
         float hop = clip.frequency * (float)Hop / 44100f;
         totalFrames = (int)(clip.samples / hop);
         lastFrame = totalFrames - 1;
-        var bands = new[] { low, mid, high, all };
+        AnalysisData[] bands = Bands;
         foreach (AnalysisData b in bands) { b.magnitude = new float[totalFrames + 2]; b.flux = new float[totalFrames]; }
         int lowTop = (int)(300f * Window / clip.frequency), midTop = (int)(3000f * Window / clip.frequency);
         var fft = new RealFft(Window);

@@ -30,7 +30,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
-        internal static readonly Scene keptScene = new Scene { name = "DontDestroyOnLoad", isLoaded = true };
+        internal static readonly Scene keptScene = new Scene { name = "DontDestroyOnLoad" };
         internal static readonly List<Scene> scenes = new List<Scene>();
         internal static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         internal static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> loads = new List<(string, LoadSceneMode, AsyncOperation)>();
@@ -44,15 +44,11 @@ namespace UnityEngine
         /// <summary>Destroys every object, kept ones included, and starts again from an empty scene.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in all)
-            {
-                g.destroyed = true;
-                foreach (Component c in g.components) c.destroyed = true;
-            }
+            foreach (GameObject g in all) MarkDestroyed(g);
             all.Clear(); destroyQueue.Clear(); loads.Clear(); coroutines.Clear(); scenes.Clear();
             Input.touches.Clear();
             Time.timeScale = 1;
-            activeScene = new Scene { name = "Untitled", isLoaded = true };
+            activeScene = new Scene { name = "Untitled" };
             scenes.Add(activeScene);
         }
 
@@ -93,8 +89,6 @@ namespace UnityEngine
         }
 
         internal static GameObject Root(GameObject g) => g.transform.parent == null ? g : Root(g.transform.parent.gameObject);
-
-        internal static Scene SceneOf(GameObject g) => Root(g).scene;
 
         /// <summary>Calls a script's method by name, with no argument or the one given; an exception is logged and play goes on.</summary>
         internal static object Call(Component c, string name, object arg = null)
@@ -172,8 +166,7 @@ namespace UnityEngine
                 if (g.activeInHierarchy) Deactivated(g);
                 foreach (Transform child in g.transform) DestroyNow(child.gameObject);
                 g.transform.SetParent(null, false);
-                foreach (Component c in g.components) c.destroyed = true;
-                g.destroyed = true;
+                MarkDestroyed(g);
                 all.Remove(g);
             }
             else if (o is Component c && !c.destroyed)
@@ -182,6 +175,12 @@ namespace UnityEngine
                 c.gameObject.components.Remove(c);
                 coroutines.RemoveAll(co => co.owner == c);
             }
+        }
+
+        static void MarkDestroyed(GameObject g)
+        {
+            g.destroyed = true;
+            foreach (Component c in g.components) c.destroyed = true;
         }
 
         /// <summary>Public fields of list, array or string type start empty, as the engine's serializer leaves them.</summary>
@@ -215,7 +214,7 @@ namespace UnityEngine
         static GameObject CopyTree(GameObject original, Transform parent, Dictionary<object, object> map)
         {
             var copy = new GameObject(original.name) { tag = original.tag };
-            if (original.transform is RectTransform) copy.ReplaceTransform(new RectTransform());
+            if (original.transform is RectTransform) copy.UseRectTransform();
             copy.transform.localPosition = original.transform.localPosition;
             copy.transform.localScale = original.transform.localScale;
             copy.transform.SetParent(parent, false);
@@ -317,7 +316,7 @@ namespace UnityEngine
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
                 return;
             }
-            var scene = new Scene { name = name, isLoaded = true };
+            var scene = new Scene { name = name };
             if (mode == LoadSceneMode.Single)
             {
                 foreach (GameObject g in all.Where(g => g.transform.parent == null && g.scene != keptScene).ToList()) DestroyNow(g);

@@ -95,7 +95,7 @@ namespace UnityEngine
             return c;
         }
 
-        void UseRectTransform()
+        internal void UseRectTransform()
         {
             var rect = new RectTransform { localPosition = transform.localPosition, localScale = transform.localScale };
             Transform parent = transform.parent;
@@ -105,13 +105,6 @@ namespace UnityEngine
             rect.gameObject = this;
             transform = rect;
             rect.SetParent(parent, false);
-        }
-
-        internal void ReplaceTransform(Transform t)
-        {
-            components[components.IndexOf(transform)] = t;
-            t.gameObject = this;
-            transform = t;
         }
 
         public T GetComponent<T>()

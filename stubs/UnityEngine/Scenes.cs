@@ -20,7 +20,6 @@ namespace UnityEngine.SceneManagement
     public class Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded { get; internal set; }
     }
 
     public static class SceneManager
@@ -44,7 +43,6 @@ namespace UnityEngine.SceneManagement
         {
             foreach (GameObject g in Engine.all.Where(g => g.scene == sourceScene)) g.scene = destinationScene;
             Engine.scenes.Remove(sourceScene);
-            sourceScene.isLoaded = false;
         }
     }
 }

@@ -72,8 +72,8 @@ namespace UnityEngine
 
     public class Renderer : Behaviour
     {
-        Material shared = new Material(), own;
-        public Material sharedMaterial { get => shared; set { shared = value; own = null; } }
+        Material shared = new Material();
+        Material own;
         /// <summary>This renderer's own copy of its material.</summary>
         public Material material => own ?? (own = new Material(shared));
         public Bounds bounds => Physics2D.Box(gameObject);
