@@ -62,10 +62,10 @@ public class LongNote : MonoBehaviour {
 			if (Input.GetTouch (i).phase == TouchPhase.Moved || Input.GetTouch (i).phase == TouchPhase.Stationary) {
 				if (touchID == Input.GetTouch (i).fingerId) {
 					OnTouch ();
-				}
-				// Checked for every moving touch, not only the tracked finger.
-				if (!CheckIfStillInside ()) {
-					OnEndTouch ();
+					// Only the tracked finger ends the hold by leaving through the top.
+					if (!CheckIfStillInside ()) {
+						OnEndTouch ();
+					}
 				}
 			}
 			// Ends the hold as soon as the tracked finger is no longer over this note's collider.

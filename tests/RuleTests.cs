@@ -25,10 +25,18 @@ public class RuleTests
         Assert.Equal("MISS", Game.All<FloatingText>().Last().GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(1, Game.Ctrl.collectedNotes);
 
-        // A long note held from its start scores its held share of 11 and counts as a note.
-        Game.Frames(3000, () => Game.All<LongNote>().Any(l => l.transform.position.y < 1.4f));
-        LongNote hold = Game.All<LongNote>().First(l => l.transform.position.y < 1.4f);
+        // A finger held off every note while a long note scrolls past below it scores nothing.
         int score = Game.Ctrl.score;
+        Input.Press(new Vector2(6.5f, 5));
+        Game.Frames(3000, () => Game.All<LongNote>().Any(l => l.GetComponent<Collider2D>().bounds.max.y < 4));
+        Input.Release();
+        Engine.Frame();
+        Assert.Equal(score, Game.Ctrl.score);
+        Assert.Equal(1, Game.Ctrl.collectedNotes);
+
+        // A long note held from its start scores its held share of 11 and counts as a note.
+        Game.Frames(3000, () => Game.All<LongNote>().Any(l => l.transform.position.y < 1.4f && l.transform.position.y > 0));
+        LongNote hold = Game.All<LongNote>().First(l => l.transform.position.y < 1.4f && l.transform.position.y > 0);
         Input.Press(new Vector2(hold.transform.position.x, 1.5f));
         Game.Frames(600, () => hold.tappedPortion != 0);
         Input.Release();
