@@ -1,5 +1,6 @@
-// The host's part of the engine: registers the scenes, loads the title, and takes one command a
-// line from standard input (see the README), running frames of 1/60 s between them.
+// The host's part of the engine: registers the scenes, loads the title (or the scene named by the
+// first argument), and takes one command a line from standard input (see the README), running
+// frames of 1/60 s between them.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -11,22 +12,22 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
         string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
         if (!string.IsNullOrEmpty(dataPath)) Application.persistentDataPath = System.IO.Directory.CreateDirectory(dataPath).FullName;
-        Start();
+        Start(args.FirstOrDefault() ?? "Title");
         Console.WriteLine("Commands: screen, click NAME [N], send NAME METHOD [ARG], touch X Y, move X Y, release, wait SECONDS, quit");
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             Console.Write(Execute(line));
     }
 
-    /// <summary>Registers the scenes and loads the title.</summary>
-    public static void Start()
+    /// <summary>Registers the scenes and loads the one given.</summary>
+    public static void Start(string scene = "Title")
     {
         Scenes.Register();
-        SceneManager.LoadSceneAsync("Title");
+        SceneManager.LoadSceneAsync(scene);
         Engine.Frame();
     }
 
@@ -80,7 +81,13 @@ public static class Program
     static GameObject[] Active() => UnityEngine.Object.FindObjectsOfType<Transform>()
         .Select(t => t.gameObject).Where(g => g.hideFlags == HideFlags.None).ToArray();
 
-    /// <summary>The active scene and every active object in hierarchy order, with its text and its box.</summary>
+    static readonly (string name, Color color)[] ColourNames =
+        { ("white", Color.white), ("black", Color.black), ("grey", Color.grey), ("red", Color.red), ("yellow", Color.yellow) };
+
+    static string ColourName(Color c) => ColourNames.FirstOrDefault(n => n.color.Equals(c)).name ?? c.ToString();
+
+    /// <summary>The active scene and every active object in hierarchy order, with its text, box, scale and
+    /// colour; then the lines drawn in the last frame, counted by colour.</summary>
     public static string Screen()
     {
         var sb = new StringBuilder("Scene: " + SceneManager.GetActiveScene().name + "\n");
@@ -91,10 +98,17 @@ public static class Program
             if (g.GetComponent<Text>() is Text text) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
             if (g.GetComponent<Collider2D>() is Collider2D c) sb.Append(" box x ").Append(c.bounds.min.x).Append("..").Append(c.bounds.max.x)
                 .Append(" y ").Append(c.bounds.min.y.ToString("0.##")).Append("..").Append(c.bounds.max.y.ToString("0.##"));
+            if (!g.transform.localScale.Equals(Vector3.one)) sb.Append(" scale ").Append(g.transform.localScale);
+            Color colour = g.GetComponent<SpriteRenderer>() is SpriteRenderer sprite ? sprite.color
+                : g.GetComponent<MeshRenderer>() is MeshRenderer mesh && mesh.material.GetColor("_TintColor") is Color tint && !tint.Equals(default(Color)) ? tint : Color.white;
+            if (!colour.Equals(Color.white)) sb.Append(" colour ").Append(ColourName(colour));
             sb.Append('\n');
             foreach (Transform child in g.transform) Show(child.gameObject, depth + 1);
         }
         foreach (GameObject root in Active().Where(g => g.transform.parent == null)) Show(root, 0);
+        if (Debug.lines.Count > 0)
+            sb.Append("Lines: ").Append(string.Join(", ", Debug.lines.GroupBy(l => ColourName(l.color)).OrderByDescending(l => l.Count())
+                .Select(l => l.Count() + " " + l.Key))).Append('\n');
         return sb.ToString();
     }
 }

@@ -28,6 +28,9 @@ public static class Scenes
         SceneManager.Register("Cloud_load", Cloud);
         SceneManager.Register("store", () => { });
         SceneManager.Register("EndStory", () => { });
+        SceneManager.Register("Analysis", () => Make("Analysis", null, typeof(RhythmTool), typeof(DataController)).GetComponent<DataController>().audioClip = StoryClips()[1]);
+        SceneManager.Register("Basic", () => Make("Basic", null, typeof(RhythmTool), typeof(BasicController)).GetComponent<BasicController>().audioClip = StoryClips()[1]);
+        SceneManager.Register("Effects", Effects);
     }
 
     static GameObject Make(string name, Transform parent, params Type[] types)
@@ -194,6 +197,15 @@ public static class Scenes
         Button("Tutorial", t, view.showTutorial);
         Button("Back", t, view.BackToMenu);
         Button("Share", t, view.FacebookShare);
+    }
+
+    /// <summary>The effects no game scene holds: a pulsing glow, a tinted line as its controller would
+    /// make it, and a swipe logger.</summary>
+    static void Effects()
+    {
+        Make("Glow", null, typeof(GlowFX));
+        Make("Line", null, typeof(MeshRenderer), typeof(Line)).GetComponent<Line>().Init(Color.red, 50, 0);
+        Make("Swipe", null, typeof(Melnevan.Tapp));
     }
 
     static void Cloud()

@@ -48,7 +48,14 @@ public class JobTests
         Assert.Equal("COMBO: 1", Game.Text("Combo"));
         Assert.Contains(Game.All<WhiteColumn>(), c => c.transform.localScale.x > 1);
         Assert.Equal("SCORE: " + Game.Ctrl.score, Game.Text("Score"));
-        Assert.True(GameObject.Find("ParticleExplosion(Clone)").GetComponent<ParticlesToTarget>().Target == InputManager.instance.Adia.transform);
+        // The sparks of a hit fly toward Adia.
+        ParticleSystem sparks = GameObject.Find("ParticleExplosion(Clone)").GetComponent<ParticleSystem>();
+        var buffer = new ParticleSystem.Particle[100];
+        Vector3 adia = InputManager.instance.Adia.transform.position;
+        bool TowardAdia() => sparks.GetParticles(buffer) is int n && n > 0
+            && buffer.Take(n).All(p => p.velocity.x * (adia - p.position).x + p.velocity.y * (adia - p.position).y > 0);
+        Game.PlayOnTime(TowardAdia, 30);
+        Assert.True(TowardAdia());
         Game.PlayOnTime(() => false);
         Assert.True(Game.Ctrl.ComboSound.isPlaying);
         Game.ToReport();
@@ -182,45 +189,25 @@ public class JobTests
     public void AnalysisViewsDrawTheirLinesOnceTheClipLoads()
     {
         Game.New();
-        AudioClip clip = new WWW(new Uri(Path.Combine(Scenes.SongsFolder, "song1.mp3")).AbsoluteUri).GetAudioClip(false, false, AudioType.MPEG);
-        var data = new GameObject("Data", typeof(RhythmTool), typeof(DataController));
-        data.GetComponent<DataController>().audioClip = clip;
+        Game.Load("Analysis");
         Game.Frames(3);
         Assert.True(Debug.lines.Count(l => l.color.Equals(Color.black)) >= 99);
         Assert.Contains(Debug.lines, l => l.color.Equals(Color.white));
-        Destroy(data);
-        var basic = new GameObject("Basic", typeof(RhythmTool), typeof(BasicController));
-        basic.GetComponent<BasicController>().audioClip = clip;
+        Assert.Contains("Lines: 100 black", Program.Screen());
+        Game.Load("Basic");
         Game.Frames(3);
-        Assert.True(basic.GetComponent<RhythmTool>().isPlaying);
+        Assert.True(GameObject.Find("Basic").GetComponent<RhythmTool>().isPlaying);
         Assert.Contains(Debug.lines, l => l.color.Equals(Color.red));
     }
 
-    static void Destroy(GameObject g)
-    {
-        UnityEngine.Object.Destroy(g);
-        Engine.Frame();
-    }
-
     [Fact]
-    public void EffectsPulseFlyTintAndSwipe()
+    public void EffectsPulseTintAndSwipe()
     {
         Game.New();
-        var glow = new GameObject("Glow", typeof(GlowFX));
+        Game.Load("Effects");
         Game.Frames(4);
-        Assert.True(glow.transform.localScale.x < 1);
-        var target = new GameObject("Target");
-        target.transform.position = new Vector3(10, 0, 0);
-        var particles = new GameObject("Particles", typeof(ParticlesToTarget));
-        particles.GetComponent<ParticlesToTarget>().Target = target.transform;
-        Game.Frames(40);
-        var buffer = new ParticleSystem.Particle[100];
-        int n = particles.GetComponent<ParticleSystem>().GetParticles(buffer);
-        Assert.True(n > 0 && buffer.Take(n).All(p => p.velocity.x > 0));
-        var line = new GameObject("Line", typeof(MeshRenderer), typeof(Line));
-        line.GetComponent<Line>().Init(Color.red, 50, 3);
-        Assert.Equal(new Color(0.5f, 0, 0), line.GetComponent<MeshRenderer>().material.GetColor("_TintColor"));
-        new GameObject("Tapp", typeof(Melnevan.Tapp));
+        Assert.True(GameObject.Find("Glow").transform.localScale.x < 1);
+        Assert.Contains("Line scale (0.5, 10, 0.5) colour RGBA(0.5, 0, 0, 1)", Program.Screen());
         Game.Run("touch 1 1", "move 3 1.5", "release");
         Assert.Contains("Right", Game.Log.ToString());
     }
