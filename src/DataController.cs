@@ -40,7 +40,7 @@ public class DataController : MonoBehaviour
     //Draw 100 frames of data starting at the current frame
     for (int i = 0; i < 100; i++)
     {
-      int fr = Mathf.Min(frame + i, rhythmTool.totalFrames);
+      int fr = Mathf.Min(frame + i, rhythmTool.totalFrames - 2);
       // Shifting by interpolation scrolls smoothly between frames. With interpolation 0.25, the
       // current frame is drawn at x = -0.25.
       float x = i - rhythmTool.interpolation;

@@ -192,6 +192,11 @@ public class JobTests
         Assert.True(Debug.lines.Count(l => l.color.Equals(Color.black)) >= 99);
         Assert.Contains(Debug.lines, l => l.color.Equals(Color.white));
         Assert.Contains("Lines: 100 black", Program.Screen());
+        // At the song's last frame it still draws its hundred frames.
+        RhythmTool analysis = GameObject.Find("Analysis").GetComponent<RhythmTool>();
+        Game.Frames(3000, () => analysis.currentFrame >= analysis.totalFrames - 1);
+        Game.Frames(1);
+        Assert.Contains("Lines: 100 black", Program.Screen());
         Game.Load("Basic");
         Game.Frames(3);
         Assert.True(GameObject.Find("Basic").GetComponent<RhythmTool>().isPlaying);

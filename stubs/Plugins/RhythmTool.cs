@@ -24,7 +24,7 @@ public class Onset
 
 public class AnalysisData
 {
-    /// <summary>Per frame, with two silent frames past the end.</summary>
+    /// <summary>Per frame.</summary>
     public float[] magnitude = new float[0];
     public Dictionary<int, Onset> onsets = new Dictionary<int, Onset>();
     internal float[] flux = new float[0];
@@ -169,7 +169,7 @@ public class RhythmTool : MonoBehaviour
         totalFrames = (int)(clip.samples / hop);
         lastFrame = totalFrames - 1;
         AnalysisData[] bands = Bands;
-        foreach (AnalysisData b in bands) { b.magnitude = new float[totalFrames + 2]; b.flux = new float[totalFrames]; }
+        foreach (AnalysisData b in bands) { b.magnitude = new float[totalFrames]; b.flux = new float[totalFrames]; }
         int lowTop = (int)(300f * Window / clip.frequency), midTop = (int)(3000f * Window / clip.frequency);
         var fft = new RealFft(Window);
         float[] frame = new float[Window], spectrum = new float[Window / 2 + 1], previous = new float[Window / 2 + 1];
