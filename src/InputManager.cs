@@ -196,10 +196,10 @@ public class InputManager : MonoBehaviour {
 
         TimeKeeper.transform.localScale = scale;
 
-        // Notes are generated 300 frames at a time, and only once analysis has passed the end of
-        // that chunk by more than 300 frames.
-        if (rhythmTool.lastFrame > lastAnalyzedIndex + 300) {
-            MakePartialLevel(lastAnalyzedIndex, lastAnalyzedIndex + 300);
+        // Notes are generated 300 frames at a time, once analysis has passed the end of that
+        // chunk; the song's last, shorter chunk once the whole song is analysed.
+        if (rhythmTool.lastFrame > lastAnalyzedIndex + 300 || (rhythmTool.lastFrame == rhythmTool.totalFrames - 1 && rhythmTool.lastFrame >= lastAnalyzedIndex)) {
+            MakePartialLevel(lastAnalyzedIndex, Mathf.Min(lastAnalyzedIndex + 300, rhythmTool.totalFrames));
             lastAnalyzedIndex += 300;
         }
     }

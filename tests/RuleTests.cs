@@ -168,6 +168,10 @@ public class RuleTests
             }
         }
         Assert.NotEmpty(Game.All<LongNote>());
+
+        // The song's last, shorter chunk gets its notes too.
+        Game.Frames(Game.Rhythm.lastFrame / 300 + 1);
+        Assert.Contains(Game.All<SyncObject>(), n => n.index >= (Game.Rhythm.lastFrame - 1) / 300 * 300);
     }
 
     [Fact]
