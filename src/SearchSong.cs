@@ -226,9 +226,8 @@ public class SearchSong : MonoBehaviour
         Debug.Log("Escaped url " + Uri.EscapeUriString(url));
 
 
-        // Title and tag are already escaped above; this pass escapes the rest of the assembled
-        // URL.
-        var www = new WWW(Uri.EscapeUriString(url));
+        // Title and tag are already escaped above, so the assembled URL is sent as it is.
+        var www = new WWW(url);
         this.loadingScreen.SetActive(true);
         yield return www;
         loadingScreen.SetActive(false);

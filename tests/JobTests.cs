@@ -127,6 +127,8 @@ public class JobTests
         SongButton found = Game.All<SongButton>().Single();
         Assert.Equal("Drum Loop One \nbeatmaker", found.GetComponentInChild().text);
         Assert.Equal(32, found.GetComponent<Image>().sprite.texture.width);
+        Game.Run("send Search search café");
+        Assert.Equal("Café Brushes \nbrushes", Game.All<SongButton>().Single().GetComponentInChild().text);
         Game.Run("click Tag hip hop");
         Assert.Empty(Game.All<SongButton>());
         Assert.NotNull(GameObject.Find("NoResults"));

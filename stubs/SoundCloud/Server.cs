@@ -75,8 +75,7 @@ public static class Server
             status = 401;
         else if (path[0] == "tracks" && path.Length == 1)
         {
-            // The scripts escape the query once more than the URL needs, so it is decoded twice.
-            string q = Uri.UnescapeDataString(query["q"] ?? "");
+            string q = query["q"] ?? "";
             string tag = query["tags"];
             long maxDuration = long.TryParse(query["duration[to]"], out long d) ? d : long.MaxValue;
             int limit = int.TryParse(query["limit"], out int n) ? n : 50;
