@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// Sends named events to their listeners. Nothing stops listening, so the manager lives in the
-/// active scene and a scene load drops it together with the listeners of that scene.
+/// Sends named events to their listeners. The manager lives in the active scene, so a scene load
+/// drops it together with the listeners of that scene.
 /// </summary>
 public class EventManager : MonoBehaviour {
 
@@ -27,6 +27,13 @@ public class EventManager : MonoBehaviour {
             instance.events.Add(eventName, e);
         }
         e.AddListener(listener);
+    }
+
+    public static void StopListening(string eventName, UnityAction<Object> listener) {
+        UnityEvent<Object> e;
+        if (manager != null && manager.events.TryGetValue(eventName, out e)) {
+            e.RemoveListener(listener);
+        }
     }
 
     public static void TriggerEvent(string eventName, Object o) {

@@ -22,6 +22,11 @@ public class WhiteColumn : MonoBehaviour {
         EventManager.StartListening(Events.NOTE_TAPPED, Beat);
     }
 
+    void OnDisable()
+    {
+        EventManager.StopListening(Events.NOTE_TAPPED, Beat);
+    }
+
     public void Beat(UnityEngine.Object o)
     {
         TouchableNote n = o as TouchableNote;

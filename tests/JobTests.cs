@@ -54,6 +54,14 @@ public class JobTests
             && buffer.Take(n).All(p => p.velocity.x * (adia - p.position).x + p.velocity.y * (adia - p.position).y > 0);
         Game.PlayOnTime(TowardAdia, 30);
         Assert.True(TowardAdia());
+        // A disabled column no longer pops on a hit.
+        WhiteColumn[] columns = Game.All<WhiteColumn>();
+        foreach (WhiteColumn c in columns) c.gameObject.SetActive(false);
+        Game.Frames(20);
+        int hits = Game.Ctrl.collectedNotes;
+        Game.PlayOnTime(() => Game.Ctrl.collectedNotes > hits);
+        Assert.All(columns, c => Assert.Equal(1, c.transform.localScale.x));
+        foreach (WhiteColumn c in columns) c.gameObject.SetActive(true);
         Game.PlayOnTime(() => false);
         Assert.True(Game.Ctrl.ComboSound.isPlaying);
         Game.ToReport();

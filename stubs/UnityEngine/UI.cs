@@ -71,6 +71,7 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void Invoke(T0 a) { foreach (UnityAction<T0> c in Calls()) c(a); }
     }
 
