@@ -169,8 +169,12 @@ public class InputManager : MonoBehaviour {
 
         yield return www;
 
-        // Reads the body as an MPEG clip with no error check, so a failed request still reaches
-        // NewSong.
+        // A failed download leaves the level instead of handing NewSong a clip that isn't there.
+        if (!string.IsNullOrEmpty(www.error)) {
+            QuitToStartMenu();
+            yield break;
+        }
+
         audioClip = www.GetAudioClip(false, false, AudioType.MPEG);
 
         rhythmTool.NewSong(audioClip);

@@ -158,6 +158,11 @@ public class JobTests
         Game.ToReport();
         Assert.Equal("1003", Store.instance.state.records.Single().soundcloud_id);
         Assert.NotNull(GameObject.Find("SearchMore"));
+        // A track the API can't stream leaves the level for the menu.
+        GameMode.SelectedSong = new Result { id = "0", title = "Gone" };
+        Game.Load("General");
+        Game.Run("wait 1");
+        Assert.Equal("Walkman Menu", Game.Scene);
     }
 
     [Fact]
