@@ -37,12 +37,16 @@ public class LongNote : MonoBehaviour {
     // Update is called once per frame 
     void Update () {
 		for (int i = 0; i < Input.touchCount; i++) {
+			if (touchID == Input.GetTouch (i).fingerId) {
+				lastTouch = Input.GetTouch (i);
+			}
+
 			if (Input.GetTouch (i).phase == TouchPhase.Began) {
 				if (Physics2D.Raycast (Camera.main.ScreenToWorldPoint (Input.GetTouch (i).position), Vector2.zero)) {
 					if (Physics2D.Raycast (Camera.main.ScreenToWorldPoint (Input.GetTouch (i).position), Vector2.zero).transform.gameObject == gameObject) {
-						OnStartTouch ();
 						touchID = Input.GetTouch (i).fingerId;
 						lastTouch = Input.GetTouch (i);
+						OnStartTouch ();
 					}
 				}
 			}
@@ -103,7 +107,7 @@ public class LongNote : MonoBehaviour {
 
         if (!touched) {
             sp.color = Color.white;
-            startPosition = getMousePositionRelativeToMe().y;
+            finalPosition = startPosition = getMousePositionRelativeToMe().y;
         }
     }
 
@@ -111,9 +115,9 @@ public class LongNote : MonoBehaviour {
 
         var myPos = gameObject.transform.position;
 
-        // Reads the mouse position, which Unity fills from the first touch, so a second finger on
-        // a hold is measured with the first finger's spot.
-        var worldMousePosition = Input.mousePosition;
+        // Reads the tracked finger's last touch, so a second finger on a hold is measured at its
+        // own spot.
+        var worldMousePosition = (Vector3)lastTouch.position;
         worldMousePosition = Camera.main.ScreenToWorldPoint(worldMousePosition);
 
         var myRelativeMousePositionX = worldMousePosition.x - myPos.x;
@@ -126,12 +130,13 @@ public class LongNote : MonoBehaviour {
     public void OnTouch() {
         if (!touched) {
             float height = GetComponent<Renderer>().bounds.size.y;
+            float lastDrag = finalPosition - startPosition;
             finalPosition = getMousePositionRelativeToMe().y;
 
             float drag = finalPosition - startPosition;
 
-            // Fires only when the drag is an exact whole number, which a float rarely is.
-            if (drag % 1 == 0 ) {
+            // Fires each time the drag passes a whole number, once for each unit of the note held.
+            if (Mathf.FloorToInt(drag) > Mathf.FloorToInt(lastDrag)) {
                 EventManager.TriggerEvent(Events.NOTE_TAKEN, null);    
             }
         }

@@ -34,16 +34,22 @@ public class RuleTests
         Assert.Equal(score, Game.Ctrl.score);
         Assert.Equal(1, Game.Ctrl.collectedNotes);
 
-        // A long note held from its start scores its held share of 11 and counts as a note.
+        // A long note held from its start by a second finger, measured at that finger, scores its held
+        // share of 11, counts as a note and adds to the combo for each whole unit held.
         Game.Frames(3000, () => Game.All<LongNote>().Any(l => l.transform.position.y < 1.4f && l.transform.position.y > 0));
         LongNote hold = Game.All<LongNote>().First(l => l.transform.position.y < 1.4f && l.transform.position.y > 0);
-        Input.Press(new Vector2(hold.transform.position.x, 1.5f));
+        string combo = Game.Text("Combo");
+        Input.Press(new Vector2(6.5f, 5));
+        Input.Press(new Vector2(hold.transform.position.x, 1.5f), 1);
         Game.Frames(600, () => hold.tappedPortion != 0);
+        Input.Release(1);
         Input.Release();
         Engine.Frame();
         Assert.True(hold.tappedPortion > 0.5f);
         Assert.Equal(score + (int)(hold.tappedPortion * 11), Game.Ctrl.score);
         Assert.Equal(2, Game.Ctrl.collectedNotes);
+        Assert.Equal(1.5f, hold.waveEffect.transform.position.y);
+        Assert.Equal("COMBO: " + (int.Parse(combo.Split(' ')[1]) + 1 + (int)(hold.tappedPortion * hold.GetComponent<SpriteRenderer>().size.y)), Game.Text("Combo"));
     }
 
     [Fact]
