@@ -88,7 +88,7 @@ public class GameController : MonoBehaviour
             LongNote l = o as LongNote;
             // A long note counts as taken when at least half of it is held, and scores up to 11
             // points; for example, 0.6 gives 1 note and 6 points.
-            int noteTaken = Mathf.RoundToInt(l.tappedPortion);
+            int noteTaken = l.tappedPortion >= 0.5f ? 1 : 0;
             int notePoint = (int)(l.tappedPortion * 11);
             collectedNotes += noteTaken;
             score = score + notePoint;

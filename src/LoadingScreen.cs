@@ -3,7 +3,8 @@ using UnityEngine.SceneManagement;
 
 public class LoadingScreen : MonoBehaviour
 {
-    void OnEnable()
+    // Listens from Awake, once, since the screen must hear GO_TO_NEXT_LEVEL while it is hidden.
+    void Awake()
     {
         // Fades the canvas group to transparent over half a second, then deactivates the screen
         // once the song is ready.

@@ -19,9 +19,9 @@ public class LongNote : MonoBehaviour {
     private bool touched = false;
     private float height;
     /// <summary>
-    /// Color takes 0 to 1 components, so 221 and 255 are clamped.
+    /// Color takes 0 to 1 components, so 221 and 255 are divided by 255.
     /// </summary>
-    Color galtalixBlue = new Color(0f, 221f, 255f);
+    Color galtalixBlue = new Color(0f, 221f / 255f, 255f / 255f);
     private int touchID = -1;
 
     public GameObject waveEffect;

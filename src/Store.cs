@@ -83,6 +83,7 @@ public class Store : MonoBehaviour
         else if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         DontDestroyOnLoad(gameObject);
@@ -234,9 +235,10 @@ public class Store : MonoBehaviour
 		{
 			BinaryFormatter bf = new BinaryFormatter();
 			bf.Binder = new StateBinder();
-			FileStream file = File.Open(Application.persistentDataPath + this.savepath, FileMode.Open);
-			this.state = (State)bf.Deserialize(file);
-			file.Close();
+			using (FileStream file = File.Open(Application.persistentDataPath + this.savepath, FileMode.Open))
+			{
+				this.state = (State)bf.Deserialize(file);
+			}
             // Resumes story mode at the level after the highest one reached, capped at 7; a save
             // at level 7 stays on 7.
             GameMode.CurrentSongInStory = instance.GetStorySongsPlayed() + 1;

@@ -19,6 +19,11 @@ namespace Melnevan
 
         }
 
+        private void OnDisable()
+        {
+            TouchKit.removeGestureRecognizer(recognizer);
+        }
+
         void Start()
         {
 

@@ -50,6 +50,11 @@ public class TouchKit : MonoBehaviour
         instance.recognizers.Add(recognizer);
     }
 
+    public static void removeGestureRecognizer(TKSwipeRecognizer recognizer)
+    {
+        if (instance) instance.recognizers.Remove(recognizer);
+    }
+
     void Update()
     {
         if (Input.touchCount == 0) return;
