@@ -78,7 +78,6 @@ namespace UnityEngine
         public static int Abs(int a) => Math.Abs(a);
         public static float Abs(float a) => Math.Abs(a);
         public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
-        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
     }
 
