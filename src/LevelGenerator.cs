@@ -62,11 +62,11 @@ public class LevelGenerator : MonoBehaviour {
         NewObstacle.GetComponent<SpriteRenderer>().size = new Vector2(1, scaleX);
 
         SyncObject syncObject = NewObstacle.GetComponent<SyncObject>();
-        LongNote l2o = NewObstacle.GetComponent<LongNote>();
+        LongNote longNote = NewObstacle.GetComponent<LongNote>();
         
-        l2o.numberOfNotes = numberOfNotes;
+        longNote.numberOfNotes = numberOfNotes;
         // Throws KeyNotFoundException for any x that is not one of the four lane values.
-        l2o.waveEffect = waveEffectsFX[posToIndex[xPosition]];
+        longNote.waveEffect = waveEffectsFX[posToIndex[xPosition]];
         
         syncObject.Init(index);
         EventManager.TriggerEvent(Events.NOTE_CREATED, null);

@@ -122,15 +122,15 @@ public class SearchSong : MonoBehaviour
     /// Only one highlighted button at a time: all tag buttons and the playlist button are reset
     /// before the chosen tag is tinted cyan.
     /// </summary>
-    public void setTag(string tt)
+    public void setTag(string tag)
     {
         foreach (var b in tagButtons)
         {
             b.GetComponent<Image>().color = new Color(1f, 1f, 1f);
         }
         PollsoPlaylistButton.GetComponent<Image>().color = new Color(1f, 1f, 1f);
-        this.SCtag = tt;
-        tagButtons[this.tagToIndex[tt]].GetComponent<Image>().color = new Color(0f, 1f, 1f);
+        this.SCtag = tag;
+        tagButtons[this.tagToIndex[tag]].GetComponent<Image>().color = new Color(0f, 1f, 1f);
         NoResults.SetActive(false);
         // Stops any earlier search or playlist request so a slow reply cannot clear or refill the
         // list after a newer one.
