@@ -18,10 +18,7 @@ public class LongNote : MonoBehaviour {
     private Touch lastTouch;
     private bool touched = false;
     private float height;
-    /// <summary>
-    /// Color takes 0 to 1 components, so 221 and 255 are divided by 255.
-    /// </summary>
-    Color galtalixBlue = new Color(0f, 221f / 255f, 255f / 255f);
+    Color galtalixBlue = Constants.galtalixBlue;
     private int touchID = -1;
 
     public GameObject waveEffect;
@@ -107,31 +104,30 @@ public class LongNote : MonoBehaviour {
 
         if (!touched) {
             sp.color = Color.white;
-            finalPosition = startPosition = getMousePositionRelativeToMe().y;
+            finalPosition = startPosition = getTouchPositionRelativeToMe().y;
         }
     }
 
-    private Vector2 getMousePositionRelativeToMe() {
+    private Vector2 getTouchPositionRelativeToMe() {
 
         var myPos = gameObject.transform.position;
 
         // Reads the tracked finger's last touch, so a second finger on a hold is measured at its
         // own spot.
-        var worldMousePosition = (Vector3)lastTouch.position;
-        worldMousePosition = Camera.main.ScreenToWorldPoint(worldMousePosition);
+        var worldTouchPosition = (Vector3)lastTouch.position;
+        worldTouchPosition = Camera.main.ScreenToWorldPoint(worldTouchPosition);
 
-        var myRelativeMousePositionX = worldMousePosition.x - myPos.x;
-        var myRelativeMousePositionY = worldMousePosition.y - myPos.y;
+        var myRelativeTouchPositionX = worldTouchPosition.x - myPos.x;
+        var myRelativeTouchPositionY = worldTouchPosition.y - myPos.y;
 
-        waveEffect.transform.position = new Vector3(transform.position.x, worldMousePosition.y, 1);
-        return new Vector2(myRelativeMousePositionX, myRelativeMousePositionY);
+        waveEffect.transform.position = new Vector3(transform.position.x, worldTouchPosition.y, 1);
+        return new Vector2(myRelativeTouchPositionX, myRelativeTouchPositionY);
     }
 
     public void OnTouch() {
         if (!touched) {
-            float height = GetComponent<Renderer>().bounds.size.y;
             float lastDrag = finalPosition - startPosition;
-            finalPosition = getMousePositionRelativeToMe().y;
+            finalPosition = getTouchPositionRelativeToMe().y;
 
             float drag = finalPosition - startPosition;
 
@@ -143,9 +139,7 @@ public class LongNote : MonoBehaviour {
     }
 
     public bool CheckIfStillInside() {
-        finalPosition = getMousePositionRelativeToMe().y;
-
-        float drag = finalPosition - startPosition;
+        finalPosition = getTouchPositionRelativeToMe().y;
 
         // Leaving through the top ends the hold; leaving below does not.
         if (finalPosition > height) {
@@ -166,7 +160,7 @@ public class LongNote : MonoBehaviour {
             waveEffect.SetActive(false);
             sp.color = Color.gray;
             float height = GetComponent<Renderer>().bounds.size.y;
-            finalPosition = getMousePositionRelativeToMe().y;
+            finalPosition = getTouchPositionRelativeToMe().y;
 
             // Clamped so tappedPortion is never more than 1; it can still be negative.
             if (finalPosition > height) { 
