@@ -52,7 +52,7 @@ public class GameController : MonoBehaviour
         EventManager.StartListening(Events.NOTE_CREATED, (o) => {
             totalNotes++;
 
-            PercentNotes = (int)((float)collectedNotes / (float)totalNotes * 100);
+            PercentNotes = (int)((float)collectedNotes / totalNotes * 100);
 
             EventManager.TriggerEvent(Events.UPDATE_SCORE, this);
 
@@ -77,7 +77,7 @@ public class GameController : MonoBehaviour
                 EventManager.TriggerEvent(Events.NOTE_MISSED, n);
             }
 
-            PercentNotes = (int)((float)collectedNotes / (float)totalNotes * 100);
+            PercentNotes = (int)((float)collectedNotes / totalNotes * 100);
 
             EventManager.TriggerEvent(Events.UPDATE_SCORE, this);
 
@@ -99,7 +99,7 @@ public class GameController : MonoBehaviour
 
             // totalNotes is 0 if no note has been created, and the float division then gives NaN
             // before the cast.
-            PercentNotes = (int)((float)collectedNotes / (float)totalNotes * 100);
+            PercentNotes = (int)((float)collectedNotes / totalNotes * 100);
 
             EventManager.TriggerEvent(Events.UPDATE_SCORE, this);
 

@@ -136,7 +136,7 @@ public class RecordView : MonoBehaviour {
 		if (storyRecords.Count > 0) {
 
 			foreach (StoryRecord r in storyRecords) {
-				GameObject recordButton = (GameObject)Instantiate (RecordButton);
+				GameObject recordButton = Instantiate (RecordButton);
 				recordButton.transform.SetParent (ScrollContent, false);
               
 				RecordButton recordItem = recordButton.GetComponent<RecordButton> ();
@@ -165,7 +165,7 @@ public class RecordView : MonoBehaviour {
 			
 
 			foreach (Record r in records) {
-				GameObject recordButton = (GameObject)Instantiate (RecordButton);
+				GameObject recordButton = Instantiate (RecordButton);
 				recordButton.transform.SetParent (ScrollContent, false);
 
 				RecordButton recordItem = recordButton.GetComponent<RecordButton> ();
