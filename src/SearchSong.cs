@@ -126,11 +126,11 @@ public class SearchSong : MonoBehaviour
     {
         foreach (var b in tagButtons)
         {
-            b.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+            b.GetComponent<Image>().color = Color.white;
         }
-        PollsoPlaylistButton.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+        PollsoPlaylistButton.GetComponent<Image>().color = Color.white;
         this.SCtag = tag;
-        tagButtons[this.tagToIndex[tag]].GetComponent<Image>().color = new Color(0f, 1f, 1f);
+        tagButtons[this.tagToIndex[tag]].GetComponent<Image>().color = Color.cyan;
         NoResults.SetActive(false);
         // Stops any earlier search or playlist request so a slow reply cannot clear or refill the
         // list after a newer one.
@@ -154,9 +154,9 @@ public class SearchSong : MonoBehaviour
         this.loadingScreen.SetActive(true);
         foreach (var b in tagButtons)
         {
-            b.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+            b.GetComponent<Image>().color = Color.white;
         }
-        PollsoPlaylistButton.GetComponent<Image>().color = new Color(0f, 1f, 1f);
+        PollsoPlaylistButton.GetComponent<Image>().color = Color.cyan;
         yield return www;
         loadingScreen.SetActive(false);
         // The old buttons are removed only after the reply arrives, so the previous list stays

@@ -39,9 +39,8 @@ public class WhiteColumn : MonoBehaviour {
             // The column pops 0.2 larger, then the tweens below ease scale and colour back to
             // their start values over 0.2 s.
             this.transform.localScale = baseScale + new Vector3(0.2f, 0.2f, 0f);
-            // Uses the same 7-frame window as TouchableNote's default maxError, so a note with a
-            // different maxError can disagree with this colour.
-            if (n.diff > -7 & n.diff < 7)
+            // Uses the note's own maxError window, as TouchableNote does.
+            if (n.diff > -n.maxError & n.diff < n.maxError)
             {
                 this.gameObject.GetComponent<SpriteRenderer>().color = Color.white;
             }

@@ -47,6 +47,7 @@ namespace UnityEngine
         public static Color grey => gray;
         public static Color red => new Color(1, 0, 0);
         public static Color yellow => new Color(1, 0.92f, 0.016f);
+        public static Color cyan => new Color(0, 1, 1);
         public static Color Lerp(Color x, Color y, float t)
         {
             t = Mathf.Clamp01(t);
