@@ -6,7 +6,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, each where a fault would break it.</summary>
+/// <summary>The rules the game rests on, each where a fault would break it.</summary>
 public class RuleTests
 {
     [Fact]

@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One short test a job (../shared/plan.md), through the host as a person would play.</summary>
-public class JobTests
+/// <summary>One short test for each part of the game, through the host as a person would play.</summary>
+public class PlayTests
 {
     static readonly float[] Lanes = { 1.25f, 3.75f, 9.25f, 11.75f };
 
