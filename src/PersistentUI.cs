@@ -14,6 +14,7 @@ public class PersistentUI : MonoBehaviour {
             instance = this;
         } else if (instance != this) {
             Destroy(gameObject);
+            return;
         }
         DontDestroyOnLoad(gameObject);
     }
